@@ -1,4 +1,5 @@
 using System.IO;
+using System.Net;
 using System.Net.Http;
 using System.Security.Principal;
 using System.Web.Http;
@@ -40,14 +41,15 @@ namespace Welsatix.GoogleAnalyticsConnector.Tests
             Client = new HttpClient(new HttpServer(configuration));
         }
 
-        internal static HttpResponseMessage Get(string method, params string[] roles)
+        internal static (HttpStatusCode Status, string Json) Get(string method, params string[] roles)
         {
             var request = new HttpRequestMessage(HttpMethod.Get, "http://localhost/DesktopModules/DrameTra/GoogleAnalyticsConnector/API/Services/" + method);
             if (roles.Length > 0)
             {
                 request.SetRequestContext(new HttpRequestContext { Principal = new GenericPrincipal(new GenericIdentity("editor"), roles) });
             }
-            return Client.SendAsync(request).Result;
+            var response = Client.SendAsync(request).Result;
+            return (response.StatusCode, response.Content.ReadAsStringAsync().Result);
         }
     }
 }
