@@ -8,6 +8,15 @@ namespace Welsatix.GoogleAnalyticsConnector.Tests
     public class ServicesTests
     {
         [Fact]
+        public void RegisteringTheRoutesBacksUpAndReplacesADifferentSiteAnalyticsConfig()
+        {
+            var backup = Assert.Single(Directory.GetFiles(Path.Combine(Site.Root, "Config"), "SiteAnalytics.config", SearchOption.AllDirectories));
+            Assert.StartsWith("Backup_", Path.GetFileName(Path.GetDirectoryName(backup)));
+            Assert.Equal(Site.OldSiteAnalytics, File.ReadAllText(backup));
+            Assert.Equal(File.ReadAllText(Path.Combine(Site.ModuleFolder, "SiteAnalytics.config")), File.ReadAllText(Path.Combine(Site.Root, "SiteAnalytics.config")));
+        }
+
+        [Fact]
         public void GetRolesListsAllUsersThenThePortalsRolesByName()
         {
             Assert.Equal((HttpStatusCode.OK, "[{\"key\":-1,\"value\":\"All Users\"},{\"key\":0,\"value\":\"Administrators\"},{\"key\":5,\"value\":\"Editors\"}]"),

@@ -13,6 +13,7 @@ namespace Welsatix.GoogleAnalyticsConnector.Services
             // Only controllers in this namespace are reachable under this module route, as
             // {controller}/{action}.
             routeManager.MapHttpRoute("DrameTra/GoogleAnalyticsConnector", "default", "{controller}/{action}", new[] { "Welsatix.GoogleAnalyticsConnector.Services" });
+            UpgradeSiteAnalytics.UpdateSiteAnalyticsConfig();
         }
     }
 }
