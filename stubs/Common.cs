@@ -1,4 +1,4 @@
-// Stand-in for the DotNetNuke host: the platform's global values and null markers.
+// Stand-in for the DotNetNuke host: its global values, null markers, service locator and portal settings.
 using System;
 
 namespace DotNetNuke.Common
