@@ -59,7 +59,7 @@ namespace Welsatix.GoogleAnalyticsConnector.Services
             var roles = new List<object>();
             // The "All Users" entry uses key -1 so it is listed first and is never sorted in among
             // the site's roles.
-            roles.Add(new { key = int.Parse("-1"), value = "All Users" });
+            roles.Add(new { key = Globals.glbRoleAllUsers, value = "All Users" });
             // Roles are read for the current portal only and sorted by name for display.
             foreach (var r in ServiceLocator<IRoleController, RoleController>.Instance.GetRoles(PortalSettings.PortalId).OrderBy(r => r.RoleName))
             {
